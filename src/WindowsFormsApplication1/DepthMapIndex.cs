@@ -1,0 +1,14 @@
+using System;
+
+
+namespace LittleBigTable
+{
+    class DepthMapIndex
+    {
+        public float Depth;
+
+        public int Index;
+
+        public ShapeType Type;
+    }
+}

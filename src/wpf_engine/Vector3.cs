@@ -1,0 +1,6 @@
+namespace WpfApplication1
+{
+    class Vector3
+    {
+    }
+}
