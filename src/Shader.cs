@@ -17,7 +17,7 @@ namespace LittleBigTable
         private Effect effect;
         private InputLayout layout;
 
-        private LittleBigTable.ShapeType type;
+        private ShapeType type;
         public void CompileShader(Device device, string shaderFileName, string profile)
         {
             using (ShaderBytecode code = ShaderBytecode.CompileFromFile(shaderFileName, profile, ShaderFlags.OptimizationLevel3, EffectFlags.None))

@@ -11,6 +11,7 @@ using SlimDX.DirectWrite;
 using Device = SlimDX.Direct3D11.Device;
 using Resource = SlimDX.DXGI.Resource;
 using Texture2D = SlimDX.Direct3D11.Texture2D;
+using Device1 = SlimDX.Direct3D10_1.Device1;
 
 namespace LittleBigTable
 {

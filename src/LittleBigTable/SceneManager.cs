@@ -324,7 +324,18 @@ namespace LittleBigTable
             float range;
             foreach (ZD3DObject O in CollisionObj)
             {
-                O.EularSover(0.01f);
+                switch (SceneSimulationStyle)
+                {
+                    case SimulationStyle.Euler:
+                        O.EularSover(0.01f);
+                        break;
+                    case SimulationStyle.RK2:
+                        O.MidPointSolver(0.01f);
+                        break;
+                    case SimulationStyle.RK4:
+                        O.RungeKutta4(0.01f);
+                        break;
+                }
                 range = 50f;
                 if (O.Position.X < -range)
                 {
@@ -400,6 +411,11 @@ namespace LittleBigTable
             SceneWorld = new World(new Microsoft.Xna.Framework.Vector2(0, -30));
 
             TextureMgr = new TextureManager();
+
+            InitializeInf backgroundInf = new InitializeInf();
+            backgroundInf.CreateObjectInf(new Vector2(0, 0), new Vector3(0, 0, 0), 0, 0, 1, 0, 0, true, 0, 1, new Vector2(0, 0));
+            circle2 = new CircleObject { IsPhysics = false };
+            InitializeCircle(circle2, backgroundInf, 1000);
 
 
             lighting = new Lighting();

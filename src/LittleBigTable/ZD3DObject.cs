@@ -329,7 +329,7 @@ namespace LittleBigTable
             Position3 = Position + 0.5f * Velocity2 * dt;
             Velocity3 = Velocity + 0.5f * Accelerate2 * dt;
             Accelerate3 = SolveAccelerate(Position3, Velocity3, dt / 2);
-            Position4 = Position + 0.5f * Velocity3 * dt;
+            Position4 = Position + Velocity3 * dt;
             Velocity4 = Velocity + Accelerate3 * dt;
             Accelerate4 = SolveAccelerate(Position4, Velocity4, dt);
             Position = Position + (dt / 6) *
@@ -346,6 +346,10 @@ namespace LittleBigTable
             Vector3 velocity, float dt)
         {
             Vector3 Acc = new Vector3(0, 0, 0);
+            foreach (Constraint constraint in ConstraintList)
+            {
+                constraint.SolveConstraint(ref Acc, velocity, position);
+            }
             return Acc;
         }
         public bool SetTextures(Device device, Shader shader,

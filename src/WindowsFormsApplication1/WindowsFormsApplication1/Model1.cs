@@ -1,0 +1,6 @@
+namespace LittleBigTable
+{
+    class Model1 : Bunny
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace LittleBigTable
+{
+    class Model2 : Bunny
+    {
+    }
+}
