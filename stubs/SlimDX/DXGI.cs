@@ -146,7 +146,6 @@ namespace SlimDX.DXGI
     public class KeyedMutex : ComObject
     {
         public ComObject Resource;
-        public bool Acquired;
 
         public KeyedMutex(ComObject resource)
         {
@@ -155,12 +154,10 @@ namespace SlimDX.DXGI
 
         public void Acquire(long key, int milliseconds)
         {
-            Acquired = true;
         }
 
         public void Release(long key)
         {
-            Acquired = false;
         }
     }
 }

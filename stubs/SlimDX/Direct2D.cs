@@ -65,7 +65,6 @@ namespace SlimDX.Direct2D
     public class RenderTarget : ComObject
     {
         public RenderTargetProperties Properties;
-        public bool Drawing;
         public string Text;
         public System.Drawing.Rectangle LayoutRectangle;
         public Brush Brush;
@@ -77,12 +76,10 @@ namespace SlimDX.Direct2D
 
         public void BeginDraw()
         {
-            Drawing = true;
         }
 
         public void EndDraw()
         {
-            Drawing = false;
         }
 
         public void Clear(Color4 color)
