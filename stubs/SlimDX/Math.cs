@@ -202,8 +202,19 @@ namespace SlimDX
         // Column i as (M1i, M2i, M3i, M4i); the callers name it by its accessor's name.
         public Vector4 get_Columns(int i)
         {
-            float[] m = ToArray();
-            return new Vector4(m[i], m[4 + i], m[8 + i], m[12 + i]);
+            switch (i)
+            {
+                case 0:
+                    return new Vector4(M11, M21, M31, M41);
+                case 1:
+                    return new Vector4(M12, M22, M32, M42);
+                case 2:
+                    return new Vector4(M13, M23, M33, M43);
+                case 3:
+                    return new Vector4(M14, M24, M34, M44);
+                default:
+                    throw new ArgumentOutOfRangeException("i");
+            }
         }
 
         private float[] ToArray()
