@@ -27,6 +27,8 @@ namespace LittleBigTable
         SlimDX.Direct2D.Factory d2Factory;
         int TextCount = 0;
         private  SlimDX.DirectWrite.Factory dwFactory;
+        SlimDX.Direct3D11.Buffer vBuffer;
+        SlimDX.Direct3D11.Buffer iBuffer;
         /// <summary>
         /// 根据编号初始化位置
         /// </summary>
@@ -44,7 +46,7 @@ namespace LittleBigTable
             //Set up DirectWrite Factory
             dwFactory = new SlimDX.DirectWrite.Factory(SlimDX.DirectWrite.FactoryType.Isolated);
             //Set up Direect3D 10.1 device & use it to open a shared handle to DIrect3D 11 object (our texture)
-            device10_1 = new Device1(adapter1, SlimDX.Direct3D10.DriverType.Hardware, SlimDX.Direct3D10.DeviceCreationFlags.Debug | SlimDX.Direct3D10.DeviceCreationFlags.BgraSupport, SlimDX.Direct3D10_1.FeatureLevel.Level_10_0);
+            device10_1 = new Device1(adapter1, SlimDX.Direct3D10.DriverType.Hardware, SlimDX.Direct3D10.DeviceCreationFlags.BgraSupport, SlimDX.Direct3D10_1.FeatureLevel.Level_10_0);
             TextureD3D11 = new Texture2D(device11, new SlimDX.Direct3D11.Texture2DDescription
             {
                 Width = camera.GetWidth(),
@@ -77,11 +79,15 @@ namespace LittleBigTable
                 DpiY = 0
             };
             dwRenderTarget = RenderTarget.FromDXGI(d2Factory, surface, renderTargetProperties);
+            surface.Dispose();
+            TextureD3D10.Dispose();
+            SharedResource.Dispose();
 
         }
 
         public  void ResizeTexture(int width, int height, Device device11, Adapter1 adapter1)
         {
+            dwRenderTarget.Dispose();
             TextureD3D11.Dispose();
             MutexD3D10.Dispose();
             MutexD3D11.Dispose();
@@ -116,6 +122,9 @@ namespace LittleBigTable
                 DpiY = 0
             };
             dwRenderTarget = RenderTarget.FromDXGI(d2Factory, surface, renderTargetProperties);
+            surface.Dispose();
+            TextureD3D10.Dispose();
+            SharedResource.Dispose();
 
         }
         public void ReleaseTexture()
@@ -168,6 +177,8 @@ namespace LittleBigTable
 
 
             SRView.Dispose();
+            vBuffer.Dispose();
+            iBuffer.Dispose();
             MutexD3D11.Release(0);
         }
         protected void InitializeGeometry(Device device)
@@ -194,7 +205,7 @@ namespace LittleBigTable
             data.Position = 0;
 
             //3D上であらかじめ決めておいた頂点データを使うバッファの作成
-            var vBuffer = new SlimDX.Direct3D11.Buffer(device, data, new SlimDX.Direct3D11.BufferDescription()
+            vBuffer = new SlimDX.Direct3D11.Buffer(device, data, new SlimDX.Direct3D11.BufferDescription()
             {
                 BindFlags = SlimDX.Direct3D11.BindFlags.VertexBuffer,
                 CpuAccessFlags = SlimDX.Direct3D11.CpuAccessFlags.None,
@@ -209,7 +220,7 @@ namespace LittleBigTable
             data.WriteRange(indices);
             data.Position = 0;
 
-            var iBuffer = new SlimDX.Direct3D11.Buffer(device, data, new SlimDX.Direct3D11.BufferDescription()
+            iBuffer = new SlimDX.Direct3D11.Buffer(device, data, new SlimDX.Direct3D11.BufferDescription()
             {
                 BindFlags = SlimDX.Direct3D11.BindFlags.IndexBuffer,
                 CpuAccessFlags = SlimDX.Direct3D11.CpuAccessFlags.None,

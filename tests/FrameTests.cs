@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using LittleBigTable;
 using SlimDX;
+using SlimDX.Direct3D11;
 using Xunit;
 
 namespace LittleBigTable.Tests
@@ -25,6 +26,22 @@ namespace LittleBigTable.Tests
             Assert.Equal(1, world.M22);
             Assert.Equal(-50, world.M42);
             Assert.Equal(36, scene.GetDevice().GetDevice().ImmediateContext.IndexCount);
+        }
+
+        [Fact]
+        public void FrameAfterAResizeDrawsAtTheNewSize()
+        {
+            SceneManager scene = Scenes.Create();
+            OutputMergerWrapper output = scene.GetDevice().GetDevice().ImmediateContext.OutputMerger;
+            DepthStencilView oldDepth = output.DepthStencilView;
+            scene.GetDevice().Resize(1024, 768);
+            scene.Render(0.01f);
+
+            Viewport viewport = scene.GetDevice().GetDevice().ImmediateContext.Rasterizer.Viewports[0];
+            Assert.Equal(new[] { 1024f, 768f }, new[] { viewport.Width, viewport.Height });
+            Texture2DDescription depth = ((Texture2D)output.DepthStencilView.Resource).Description;
+            Assert.Equal(new[] { 1024, 768 }, new[] { depth.Width, depth.Height });
+            Assert.True(oldDepth.Disposed);
         }
 
         [Fact]

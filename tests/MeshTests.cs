@@ -23,6 +23,7 @@ namespace LittleBigTable.Tests
                 foreach (Vertex v in model.vertices)
                 {
                     Assert.Equal(1, v.normal.Length(), 4);
+                    Assert.Equal(1, Vector3.Dot(v.normal, v.pos / v.pos.Length()), 4);
                     Assert.Equal(0, Vector3.Dot(v.normal, v.tangent), 4);
                     Assert.Equal(0, Vector3.Dot(v.normal, v.binormal), 4);
                 }

@@ -50,6 +50,15 @@ namespace LittleBigTable.Tests
             Assert.Equal(-0.5f * body.Velocity.X, body.Accelerate.X, 4);
         }
 
+        [Fact]
+        public void SpringDampingSlowsMotionAlongTheSpring()
+        {
+            ZD3DObject body = Create(Scenes.Create());
+            body.AddConstraint(new Spring(2, 4, 1, 1, new Vector3(0, 0, 0)));
+
+            Assert.Equal(new Vector3(-1, 0, 0), body.SolveAccelerate(new Vector3(1, 0, 0), new Vector3(2, 3, 0), 0));
+        }
+
         [Theory]
         [InlineData(SimulationStyle.Euler)]
         [InlineData(SimulationStyle.RK2)]

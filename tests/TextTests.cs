@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Reflection;
 using LittleBigTable;
 using SlimDX;
 using SlimDX.Direct2D;
 using SlimDX.Direct3D11;
+using SlimDX.DXGI;
 using Xunit;
 
 namespace LittleBigTable.Tests
@@ -47,13 +49,18 @@ namespace LittleBigTable.Tests
             Assert.InRange(texts.Target.LayoutRectangle.Y, (1 - projected.Y) / 2 * 600 - 300 - 2, (1 - projected.Y) / 2 * 600 - 300 + 2);
             Assert.Equal(800, texts.Target.LayoutRectangle.Width);
             Assert.Equal(6, scene.GetDevice().GetDevice().ImmediateContext.VertexCount);
+            InputAssemblerWrapper quad = scene.GetDevice().GetDevice().ImmediateContext.InputAssembler;
+            Assert.True(quad.VertexBuffer.Buffer.Disposed && quad.IndexBuffer.Disposed);
             Assert.NotNull(Scenes.EffectValue(scene, "g_textOverlay"));
 
             label.DrawScreenPosition(new Vector2(100, 50));
             Draw(scene, texts, 1);
             Assert.Equal(new System.Drawing.Rectangle(100, 50, 800, 600), texts.Target.LayoutRectangle);
 
+            RenderTarget oldTarget = texts.Target;
+            KeyedMutex oldMutex = (KeyedMutex)typeof(TextSets).GetField("MutexD3D10", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(texts);
             texts.ResizeTexture(1024, 768, scene.GetDevice().GetDevice(), scene.GetDevice().GetAdapter());
+            Assert.True(oldTarget.Disposed && oldMutex.Resource.Disposed);
             Draw(scene, texts, 1);
             ShaderResourceView overlay = (ShaderResourceView)Scenes.EffectValue(scene, "g_textOverlay");
             Assert.Equal(1024, ((Texture2D)overlay.Resource).Description.Width);

@@ -43,7 +43,7 @@ namespace LittleBigTable
         {
             Vector3 dir = (SpringPosition - position) / (position - SpringPosition).Length();
             Vector3 acc = ((position - SpringPosition).Length() - RestLength) * dir;
-            accelerate = accelerate + Stiffness * acc / Mass;
+            accelerate = accelerate + (Stiffness * acc - SpringDamping * Vector3.Dot(velocity, dir) * dir) / Mass;
         }
     }
 }

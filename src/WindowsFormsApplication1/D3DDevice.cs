@@ -29,6 +29,8 @@ namespace LittleBigTable
         private RenderTargetView renderTargetView;
         private DepthStencilView depthStencilView;
         private DepthStencilState dssState;
+        private Texture2DDescription desc1;
+        private DepthStencilViewDescription depthDescription;
 
         private DepthStencilView ShadowDepthStencilView;
         private ShaderResourceView ShadowShaderResourceView;
@@ -73,7 +75,7 @@ namespace LittleBigTable
 			};
 
 
-			Texture2DDescription desc1 = new Texture2DDescription()
+			desc1 = new Texture2DDescription()
 			{
 				Format = Format.D24_UNorm_S8_UInt,
 				Width = width,
@@ -100,7 +102,7 @@ namespace LittleBigTable
             };
 
 
-            DepthStencilViewDescription depthDescription = new DepthStencilViewDescription()
+            depthDescription = new DepthStencilViewDescription()
             {
                 Dimension = DepthStencilViewDimension.Texture2DMultisampled,
                 Format = desc1.Format,
@@ -251,10 +253,17 @@ namespace LittleBigTable
         }
         public void Resize(int width,int height)
         {
+            Width = width;
+            Height = height;
             renderTargetView.Dispose();
             swapChain.ResizeBuffers(1, width, height, Format.R8G8B8A8_UNorm, SwapChainFlags.None);
             using (Texture2D backBuffer = Resource.FromSwapChain<Texture2D>(swapChain, 0))
                 renderTargetView = new RenderTargetView(device11, backBuffer);
+            depthStencilView.Dispose();
+            desc1.Width = width;
+            desc1.Height = height;
+            using (Texture2D depthBuffer = new Texture2D(device11, desc1))
+                depthStencilView = new DepthStencilView(device11, depthBuffer, depthDescription);
             device11.ImmediateContext.OutputMerger.SetTargets(depthStencilView, renderTargetView);
             device11.ImmediateContext.Rasterizer.SetViewports(new Viewport(0.0f, 0.0f, width, height, 0.0f, 1.0f));
         }

@@ -43,6 +43,11 @@ namespace SlimDX.Direct3D10_1
         public Device1(SlimDX.DXGI.Adapter1 adapter, SlimDX.Direct3D10.DriverType driverType,
             SlimDX.Direct3D10.DeviceCreationFlags flags, FeatureLevel featureLevel)
         {
+            // As on a machine without the Direct3D SDK layers, a device asked for the debug layer fails.
+            if ((flags & SlimDX.Direct3D10.DeviceCreationFlags.Debug) != 0)
+            {
+                throw new InvalidOperationException("The Direct3D debug layer is not installed.");
+            }
             Adapter = adapter;
         }
 

@@ -104,16 +104,16 @@ namespace LittleBigTable
                 CalculateTangentBinormal(v1, v2, v3, ref tangent, ref binormal);
                 CalculateNormal(tangent, binormal, ref normal);
 
-                vertices[gIndicesBunny[i,0]].normal = normal;
-                vertices[gIndicesBunny[i, 0]].tangent = tangent;
+                vertices[gIndicesBunny[i,0]].normal += normal;
+                vertices[gIndicesBunny[i, 0]].tangent += tangent;
                 vertices[gIndicesBunny[i, 0]].binormal = binormal;
 
-                vertices[gIndicesBunny[i, 1]].normal = normal;
-                vertices[gIndicesBunny[i, 1]].tangent = tangent;
+                vertices[gIndicesBunny[i, 1]].normal += normal;
+                vertices[gIndicesBunny[i, 1]].tangent += tangent;
                 vertices[gIndicesBunny[i, 1]].binormal = binormal;
 
-                vertices[gIndicesBunny[i, 2]].normal = normal;
-                vertices[gIndicesBunny[i, 2]].tangent = tangent;
+                vertices[gIndicesBunny[i, 2]].normal += normal;
+                vertices[gIndicesBunny[i, 2]].tangent += tangent;
                 vertices[gIndicesBunny[i, 2]].binormal = binormal;
 
                 PositionFace[i].normal = normal;
@@ -121,6 +121,14 @@ namespace LittleBigTable
                 vertices[gIndicesBunny[i, 0]].tex = new Vector2(0.0f, 0.0f);
                 vertices[gIndicesBunny[i, 1]].tex = new Vector2(0.5f, 0.0f);
                 vertices[gIndicesBunny[i, 2]].tex = new Vector2(0.0f, 0.5f);
+            }
+            // 공유된 버텍스는 네 면의 평균을 쓴다.
+            foreach (Vertex v in vertices)
+            {
+                v.normal.Normalize();
+                v.tangent = v.tangent - Vector3.Dot(v.normal, v.tangent) * v.normal;
+                v.tangent.Normalize();
+                v.binormal = Vector3.Cross(v.normal, v.tangent);
             }
         }
 
