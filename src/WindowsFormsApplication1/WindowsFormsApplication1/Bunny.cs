@@ -122,7 +122,7 @@ namespace LittleBigTable
                 vertices[gIndicesBunny[i, 1]].tex = new Vector2(0.5f, 0.0f);
                 vertices[gIndicesBunny[i, 2]].tex = new Vector2(0.0f, 0.5f);
             }
-            // 공유된 버텍스는 네 면의 평균을 쓴다.
+            // 공유된 버텍스는 네 면의 평균을 쓰고, binormal은 normal과 tangent로 다시 구한다.
             foreach (Vertex v in vertices)
             {
                 v.normal.Normalize();
