@@ -12,10 +12,8 @@ using System.Drawing;
 
 using SlimDX.DXGI;
 
-using SlimDX.DCommon;
 using SlimDX.Windows;
 
-using SlimDX.WIC;
 using SlimDX.Direct2D;
 
 using SlimDX.Direct3D10;

@@ -5,9 +5,6 @@ using SlimDX.DXGI;
 using SlimDX.D3DCompiler;
 using SlimDX.Direct3D9;
 
-using SlimDX.DCommon;
-
-using SlimDX.WIC;
 using SlimDX.Direct2D;
 
 using SlimDX.Direct3D11;

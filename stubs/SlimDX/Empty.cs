@@ -6,20 +6,6 @@ namespace SlimDX.Direct3D9
     }
 }
 
-namespace SlimDX.DCommon
-{
-    public enum MeasuringMode
-    {
-    }
-}
-
-namespace SlimDX.WIC
-{
-    public class ImagingFactory
-    {
-    }
-}
-
 namespace SlimDX.DXGI
 {
     public class Device1
