@@ -72,30 +72,30 @@ namespace LittleBigTable
 
         public void IntegradeXYZ(int Count) 
         {
-            int[] num3 = new int[Count];
+            int[] overlapCount = new int[Count];
             int j = 0;
             while (j < Count)
             {
-                num3[j] = 0;
+                overlapCount[j] = 0;
                 j++;
             }
             for (int i = 0; i < Count; i++)
             {
                 for (j = 0; j < indexInvX[i].Count; j++)
-                    num3[indexInvX[i][j]]++;
+                    overlapCount[indexInvX[i][j]]++;
 
                 for (j = 0; j < indexInvY[i].Count; j++)
-                    num3[indexInvY[i][j]]++;
+                    overlapCount[indexInvY[i][j]]++;
 
                 for (j = 0; j < indexInvZ[i].Count; j++)
-                    num3[indexInvZ[i][j]]++;
+                    overlapCount[indexInvZ[i][j]]++;
 
                     for (j = 0; j < Count; j++)
-                        if (num3[j] == 3)
+                        if (overlapCount[j] == 3)
                             indexInv[i].Add(j);
 
                     for (j = 0; j < Count; j++)
-                        num3[j] = 0;  
+                        overlapCount[j] = 0;  
             }
         }
 
@@ -114,7 +114,7 @@ namespace LittleBigTable
             while (j < list.Count)
             {
                 /////// sValue의 리스트에 있는 모든 값들을 Start or End에 따라서 ///////  
-                if (list[j].isS == true) /// S이면
+                if (list[j].isStart == true) /// S이면
                 {
                     for (int i = 0; i < invA.Count; i++)
                     {
@@ -161,13 +161,13 @@ namespace LittleBigTable
     {
         public float value;
         public int index;
-        public bool isS;
+        public bool isStart;
 
-        public sValue(float v, int idx, bool S)
+        public sValue(float v, int idx, bool isStart)
         {
             this.value = v;
             this.index = idx;
-            this.isS = S;
+            this.isStart = isStart;
         }
     }
 

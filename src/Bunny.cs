@@ -167,51 +167,50 @@ namespace LittleBigTable
             // // Set the index array.
 
             int iv = 0;
-            int ipbunny = 0;
-            int countVertices = 0;
+            int faceIndex = 0;
             while(iv< faces.Length)
             {
-                    PositionFace[countVertices].v1 = new Vector3((float)gVerticesBunny[gIndicesBunny[countVertices,0]*3+0],
-                                                                    (float)gVerticesBunny[gIndicesBunny[countVertices, 0] * 3 + 1],
-                                                                    (float)gVerticesBunny[gIndicesBunny[countVertices, 0] * 3 + 2]);
+                    PositionFace[faceIndex].v1 = new Vector3((float)gVerticesBunny[gIndicesBunny[faceIndex,0]*3+0],
+                                                                    (float)gVerticesBunny[gIndicesBunny[faceIndex, 0] * 3 + 1],
+                                                                    (float)gVerticesBunny[gIndicesBunny[faceIndex, 0] * 3 + 2]);
 
 
-                    PositionFace[countVertices].v2 = new Vector3((float)gVerticesBunny[gIndicesBunny[countVertices, 1] * 3 + 0],
-                                                                    (float)gVerticesBunny[gIndicesBunny[countVertices, 1] * 3 + 1],
-                                                                    (float)gVerticesBunny[gIndicesBunny[countVertices, 1] * 3 + 2]);
+                    PositionFace[faceIndex].v2 = new Vector3((float)gVerticesBunny[gIndicesBunny[faceIndex, 1] * 3 + 0],
+                                                                    (float)gVerticesBunny[gIndicesBunny[faceIndex, 1] * 3 + 1],
+                                                                    (float)gVerticesBunny[gIndicesBunny[faceIndex, 1] * 3 + 2]);
 
-                    PositionFace[countVertices].v3 = new Vector3((float)gVerticesBunny[gIndicesBunny[countVertices, 2] * 3 + 0],
-                                                                   (float)gVerticesBunny[gIndicesBunny[countVertices, 2] * 3 + 1],
-                                                                   (float)gVerticesBunny[gIndicesBunny[countVertices, 2] * 3 + 2]);
+                    PositionFace[faceIndex].v3 = new Vector3((float)gVerticesBunny[gIndicesBunny[faceIndex, 2] * 3 + 0],
+                                                                   (float)gVerticesBunny[gIndicesBunny[faceIndex, 2] * 3 + 1],
+                                                                   (float)gVerticesBunny[gIndicesBunny[faceIndex, 2] * 3 + 2]);
 
-                    PositionFace[countVertices].position =
-                        (PositionFace[countVertices].v1 + PositionFace[countVertices].v2 + PositionFace[countVertices].v3) / 3f;
-                    Vector3 PositionClenter = PositionFace[countVertices].v1 - PositionFace[countVertices].position;
-                    Vector3 PositionClenter2 = PositionFace[countVertices].v2 - PositionFace[countVertices].position;
-                    Vector3 PositionClenter3 = PositionFace[countVertices].v3 - PositionFace[countVertices].position;
-                    PositionFace[countVertices].radius = (float)System.Math.Max(PositionClenter.Length(),
-                        System.Math.Max(PositionClenter2.Length(), PositionClenter3.Length()));
+                    PositionFace[faceIndex].position =
+                        (PositionFace[faceIndex].v1 + PositionFace[faceIndex].v2 + PositionFace[faceIndex].v3) / 3f;
+                    Vector3 PositionCenter = PositionFace[faceIndex].v1 - PositionFace[faceIndex].position;
+                    Vector3 PositionCenter2 = PositionFace[faceIndex].v2 - PositionFace[faceIndex].position;
+                    Vector3 PositionCenter3 = PositionFace[faceIndex].v3 - PositionFace[faceIndex].position;
+                    PositionFace[faceIndex].radius = (float)System.Math.Max(PositionCenter.Length(),
+                        System.Math.Max(PositionCenter2.Length(), PositionCenter3.Length()));
 
 
-                    faces[iv] = (short)gIndicesBunny[countVertices, 0];
+                    faces[iv] = (short)gIndicesBunny[faceIndex, 0];
                     iv++;
-                    faces[iv] = (short)gIndicesBunny[countVertices, 1];
+                    faces[iv] = (short)gIndicesBunny[faceIndex, 1];
                     iv++;
-                    faces[iv] = (short)gIndicesBunny[countVertices, 2];
+                    faces[iv] = (short)gIndicesBunny[faceIndex, 2];
                     iv++;
 
-                    countVertices++;
+                    faceIndex++;
             }
 
             // 큐브의 버택스 갯수만큼 버택스 버퍼를 채워준다.
             iv = 0;
-            for (int icubePosMapping = 0; icubePosMapping < vertices.Length; icubePosMapping++)
+            for (int vertexIndex = 0; vertexIndex < vertices.Length; vertexIndex++)
             {
-                vertices[icubePosMapping].pos.X = (float)gVerticesBunny[iv];
+                vertices[vertexIndex].pos.X = (float)gVerticesBunny[iv];
                 iv++;
-                vertices[icubePosMapping].pos.Y = (float)gVerticesBunny[iv];
+                vertices[vertexIndex].pos.Y = (float)gVerticesBunny[iv];
                 iv++;
-                vertices[icubePosMapping].pos.Z = (float)gVerticesBunny[iv];
+                vertices[vertexIndex].pos.Z = (float)gVerticesBunny[iv];
                 iv++;
                 
             }

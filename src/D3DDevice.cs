@@ -20,7 +20,7 @@ namespace LittleBigTable
         private Factory1 factory1;
         private Adapter1 adapter1;
         public Keyboard keyboard;
-        public KeyboardState keyboradState;
+        public KeyboardState keyboardState;
         private SwapChain swapChain;
         private DirectInput input;
         private Mouse mouse;
@@ -29,7 +29,7 @@ namespace LittleBigTable
         private RenderTargetView renderTargetView;
         private DepthStencilView depthStencilView;
         private DepthStencilState dssState;
-        private Texture2DDescription desc1;
+        private Texture2DDescription depthBufferDescription;
         private DepthStencilViewDescription depthDescription;
 
         private DepthStencilView ShadowDepthStencilView;
@@ -75,7 +75,7 @@ namespace LittleBigTable
 			};
 
 
-			desc1 = new Texture2DDescription()
+			depthBufferDescription = new Texture2DDescription()
 			{
 				Format = Format.D24_UNorm_S8_UInt,
 				Width = width,
@@ -105,11 +105,11 @@ namespace LittleBigTable
             depthDescription = new DepthStencilViewDescription()
             {
                 Dimension = DepthStencilViewDimension.Texture2DMultisampled,
-                Format = desc1.Format,
+                Format = depthBufferDescription.Format,
                 MipSlice = 0,
             };
 
-            using (Texture2D depthBuffer = new Texture2D(device11, desc1))
+            using (Texture2D depthBuffer = new Texture2D(device11, depthBufferDescription))
             {
                 depthStencilView = new DepthStencilView(device11, depthBuffer, depthDescription);
             }
@@ -149,8 +149,8 @@ namespace LittleBigTable
 
             keyboard = new Keyboard(input);
             keyboard.Acquire();
-            keyboradState = new KeyboardState();
-            keyboard.GetCurrentState(ref keyboradState);
+            keyboardState = new KeyboardState();
+            keyboard.GetCurrentState(ref keyboardState);
             RasterizerStateDescription description = new RasterizerStateDescription()
             {
                 CullMode = CullMode.None,
@@ -204,7 +204,7 @@ namespace LittleBigTable
         {
 
             mouse.GetCurrentState(ref mouseState);
-            keyboard.GetCurrentState(ref keyboradState);
+            keyboard.GetCurrentState(ref keyboardState);
 
             
             swapChain.Present(0, PresentFlags.None);
@@ -260,9 +260,9 @@ namespace LittleBigTable
             using (Texture2D backBuffer = Resource.FromSwapChain<Texture2D>(swapChain, 0))
                 renderTargetView = new RenderTargetView(device11, backBuffer);
             depthStencilView.Dispose();
-            desc1.Width = width;
-            desc1.Height = height;
-            using (Texture2D depthBuffer = new Texture2D(device11, desc1))
+            depthBufferDescription.Width = width;
+            depthBufferDescription.Height = height;
+            using (Texture2D depthBuffer = new Texture2D(device11, depthBufferDescription))
                 depthStencilView = new DepthStencilView(device11, depthBuffer, depthDescription);
             device11.ImmediateContext.OutputMerger.SetTargets(depthStencilView, renderTargetView);
             device11.ImmediateContext.Rasterizer.SetViewports(new Viewport(0.0f, 0.0f, width, height, 0.0f, 1.0f));

@@ -209,7 +209,7 @@ namespace LittleBigTable
             ds.WriteRange(vertices);
             ds.Position = 0;
 
-            Buffer vertextBuffer = new Buffer(device, ds, new BufferDescription()
+            Buffer vertexBuffer = new Buffer(device, ds, new BufferDescription()
             {
                 BindFlags = BindFlags.VertexBuffer,
                 CpuAccessFlags = CpuAccessFlags.None,
@@ -235,7 +235,7 @@ namespace LittleBigTable
             ds.Dispose();
 
             device.ImmediateContext.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
-            device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertextBuffer, sizeof(float) * (14), 0));
+            device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, sizeof(float) * (14), 0));
             device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
         }
         // 3D to 2D

@@ -83,14 +83,14 @@ namespace LittleBigTable
         }
 
 
-        private void QuickSort(ref List<DepthMapIndex> objectRef, int first, int last)
+        private void QuickSort(ref List<DepthMapIndex> objects, int first, int last)
         {
             int pivot;
             if (last > first)
             {
-                pivot = Partition(ref objectRef, first, last);
-                QuickSort(ref objectRef, first, pivot - 1);
-                QuickSort(ref objectRef, pivot + 1, last);
+                pivot = Partition(ref objects, first, last);
+                QuickSort(ref objects, first, pivot - 1);
+                QuickSort(ref objects, pivot + 1, last);
             }
         }
         private int Partition(ref List<DepthMapIndex> objects, int first, int last)

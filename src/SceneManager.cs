@@ -121,7 +121,7 @@ namespace LittleBigTable
 
         private Broadphase broadphase;
 
-        private float avryInterval;
+        private float averageInterval;
 
         private long fps;
 
@@ -144,7 +144,7 @@ namespace LittleBigTable
 
         private ZD3DObject objectB;
 
-        private Bunny bc;
+        private Bunny bunnyModel;
 
         private ZD3DObject bunny;
 
@@ -270,29 +270,29 @@ namespace LittleBigTable
 
         public void CreateBlocksAroungd(Vector2 center, float width, float height)
         {
-            FarseerPhysics.Dynamics.Body shape130 = BodyFactory.CreateRectangle(this.SceneWorld, 16f, height, 0f);
-            shape130.Position = new Microsoft.Xna.Framework.Vector2(center.X + width / 2.0f + 8, center.Y);
-            shape130.IsStatic = true;
-            shape130.Enabled = true;
-            shape130.Friction = 1f;
+            FarseerPhysics.Dynamics.Body rightBlock = BodyFactory.CreateRectangle(this.SceneWorld, 16f, height, 0f);
+            rightBlock.Position = new Microsoft.Xna.Framework.Vector2(center.X + width / 2.0f + 8, center.Y);
+            rightBlock.IsStatic = true;
+            rightBlock.Enabled = true;
+            rightBlock.Friction = 1f;
 
-            FarseerPhysics.Dynamics.Body shape131 = BodyFactory.CreateRectangle(this.SceneWorld, 16f, height, 0f);
-            shape131.Position = new Microsoft.Xna.Framework.Vector2(center.X - width / 2.0f - 8, center.Y);
-            shape131.IsStatic = true;
-            shape131.Enabled = true;
-            shape131.Friction = 1f;
+            FarseerPhysics.Dynamics.Body leftBlock = BodyFactory.CreateRectangle(this.SceneWorld, 16f, height, 0f);
+            leftBlock.Position = new Microsoft.Xna.Framework.Vector2(center.X - width / 2.0f - 8, center.Y);
+            leftBlock.IsStatic = true;
+            leftBlock.Enabled = true;
+            leftBlock.Friction = 1f;
 
-            FarseerPhysics.Dynamics.Body shape132 = BodyFactory.CreateRectangle(this.SceneWorld, width, 16f, 0f);
-            shape132.Position = new Microsoft.Xna.Framework.Vector2(center.X, center.Y + height / 2.0f + 8);
-            shape132.IsStatic = true;
-            shape132.Enabled = true;
-            shape132.Friction = 1f;
+            FarseerPhysics.Dynamics.Body upperBlock = BodyFactory.CreateRectangle(this.SceneWorld, width, 16f, 0f);
+            upperBlock.Position = new Microsoft.Xna.Framework.Vector2(center.X, center.Y + height / 2.0f + 8);
+            upperBlock.IsStatic = true;
+            upperBlock.Enabled = true;
+            upperBlock.Friction = 1f;
 
-            FarseerPhysics.Dynamics.Body shape133 = BodyFactory.CreateRectangle(this.SceneWorld, width, 16f, 0f);
-            shape133.Position = new Microsoft.Xna.Framework.Vector2(center.X, center.Y - height / 2.0f - 8);
-            shape133.IsStatic = true;
-            shape133.Enabled = true;
-            shape133.Friction = 1f;
+            FarseerPhysics.Dynamics.Body lowerBlock = BodyFactory.CreateRectangle(this.SceneWorld, width, 16f, 0f);
+            lowerBlock.Position = new Microsoft.Xna.Framework.Vector2(center.X, center.Y - height / 2.0f - 8);
+            lowerBlock.IsStatic = true;
+            lowerBlock.Enabled = true;
+            lowerBlock.Friction = 1f;
         }
 
         public Vector2 GetPickingPositionFromBackGround()
@@ -426,7 +426,7 @@ namespace LittleBigTable
            CollisionPair = new List<CollisionPairIndices>();
 
 
-           bc = new Bunny();
+           bunnyModel = new Bunny();
 
            Model1 m1 = new Model1();
            Model2 m2 = new Model2();
@@ -440,18 +440,18 @@ namespace LittleBigTable
                    for (int m = 0; m < 2; m++)
                    {
 
-                       ZD3DObject somevariable = new ZD3DObject(this.SceneDevice.GetDevice(), SceneShader, "Blue.jpg", "glazed_brick_N.jpg", this.TextureMgr);
-                       somevariable.Position = new Vector3(i * 10, j * 10, m * 10);
+                       ZD3DObject body = new ZD3DObject(this.SceneDevice.GetDevice(), SceneShader, "Blue.jpg", "glazed_brick_N.jpg", this.TextureMgr);
+                       body.Position = new Vector3(i * 10, j * 10, m * 10);
 
-                       somevariable.AngularVelocity = 0.1f;
-                       somevariable.AngleAxis = new Vector3(random.Next(10), random.Next(10), random.Next(10));
+                       body.AngularVelocity = 0.1f;
+                       body.AngleAxis = new Vector3(random.Next(10), random.Next(10), random.Next(10));
 
-                       somevariable.Scale = new Vector3(5, 5, 5);
-                       somevariable.SetGeometry(m2.vertices, m2.faces, this.SceneDevice.GetDevice(), m2.PositionFace);
+                       body.Scale = new Vector3(5, 5, 5);
+                       body.SetGeometry(m2.vertices, m2.faces, this.SceneDevice.GetDevice(), m2.PositionFace);
 
-                       somevariable.Velocity = new Vector3(random.Next(35), random.Next(35), random.Next(35));
+                       body.Velocity = new Vector3(random.Next(35), random.Next(35), random.Next(35));
 
-                       AddCollisionObj(somevariable);
+                       AddCollisionObj(body);
        
                    }
                }
@@ -763,32 +763,32 @@ namespace LittleBigTable
 
         public void MoveView()
         {
-              if (this.SceneDevice.keyboradState.IsPressed(Key.A))
+              if (this.SceneDevice.keyboardState.IsPressed(Key.A))
               {
                   SceneCamera.Rotation(0.1f, 0.0f, 0.0f);
               }
 
-              if (this.SceneDevice.keyboradState.IsPressed(Key.D))
+              if (this.SceneDevice.keyboardState.IsPressed(Key.D))
               {
                   SceneCamera.Rotation(-0.1f, 0.0f, 0.0f);
               }
 
-              if (this.SceneDevice.keyboradState.IsPressed(Key.W))
+              if (this.SceneDevice.keyboardState.IsPressed(Key.W))
               {
                   SceneCamera.Rotation(0.0f, 0.1f, 0.0f);
               }
 
-              if (this.SceneDevice.keyboradState.IsPressed(Key.S))
+              if (this.SceneDevice.keyboardState.IsPressed(Key.S))
               {
                   SceneCamera.Rotation(0.0f, -0.1f, 0.0f);
               }
 
-              if (this.SceneDevice.keyboradState.IsPressed(Key.Q))
+              if (this.SceneDevice.keyboardState.IsPressed(Key.Q))
               {
                   SceneCamera.MoveForward(6f);
               }
 
-              if (this.SceneDevice.keyboradState.IsPressed(Key.E))
+              if (this.SceneDevice.keyboardState.IsPressed(Key.E))
               {
                   SceneCamera.MoveForward(-6f);
               }
