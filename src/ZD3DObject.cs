@@ -399,88 +399,52 @@ namespace LittleBigTable
         {
             // Cube
             vertexCount = 36;
-            Vertices = new Vertex[36];
+            Vertices = new Vertex[vertexCount];
             PositionFace = new Face[12];
             // Front
-            float[] arr = { -1, 1, -1, 0, 0, 0, 0, -1 };
-            Vertices[0] = new Vertex(arr);
-            float[] arr1 = { 1, 1, -1, 1, 0, 0, 0, -1 };
-            Vertices[1] = new Vertex(arr1);
-            float[] arr2 = { -1, -1, -1, 0, 1, 0, 0, -1 };
-            Vertices[2] = new Vertex(arr2);
-            float[] arr3 = { -1, -1, -1, 0, 1, 0, 0, -1 };
-            Vertices[3] = new Vertex(arr3);
-            float[] arr4 = { 1, 1, -1, 1, 0, 0, 0, -1 };
-            Vertices[4] = new Vertex(arr4);
-            float[] arr5 = { 1, -1, -1, 1, 1, 0, 0, -1 };
-            Vertices[5] = new Vertex(arr5);
+            Vertices[0] = new Vertex(new float[] { -1, 1, -1, 0, 0, 0, 0, -1 });
+            Vertices[1] = new Vertex(new float[] { 1, 1, -1, 1, 0, 0, 0, -1 });
+            Vertices[2] = new Vertex(new float[] { -1, -1, -1, 0, 1, 0, 0, -1 });
+            Vertices[3] = new Vertex(new float[] { -1, -1, -1, 0, 1, 0, 0, -1 });
+            Vertices[4] = new Vertex(new float[] { 1, 1, -1, 1, 0, 0, 0, -1 });
+            Vertices[5] = new Vertex(new float[] { 1, -1, -1, 1, 1, 0, 0, -1 });
             // Left
-            float[] arr6 = { 1, 1, -1, 0, 0, 1, 0, 0 };
-            Vertices[6] = new Vertex(arr6);
-            float[] arr7 = { 1, 1, 1, 1, 0, 1, 0, 0 };
-            Vertices[7] = new Vertex(arr7);
-            float[] arr8 = { 1, -1, -1, 0, 1, 1, 0, 0 };
-            Vertices[8] = new Vertex(arr8);
-            float[] arr9 = { 1, -1, -1, 0, 1, 1, 0, 0 };
-            Vertices[9] = new Vertex(arr9);
-            float[] arr10 = { 1, 1, 1, 1, 0, 1, 0, 0 };
-            Vertices[10] = new Vertex(arr10);
-            float[] arr11 = { 1, -1, 1, 1, 1, 1, 0, 0 };
-            Vertices[11] = new Vertex(arr11);
+            Vertices[6] = new Vertex(new float[] { 1, 1, -1, 0, 0, 1, 0, 0 });
+            Vertices[7] = new Vertex(new float[] { 1, 1, 1, 1, 0, 1, 0, 0 });
+            Vertices[8] = new Vertex(new float[] { 1, -1, -1, 0, 1, 1, 0, 0 });
+            Vertices[9] = new Vertex(new float[] { 1, -1, -1, 0, 1, 1, 0, 0 });
+            Vertices[10] = new Vertex(new float[] { 1, 1, 1, 1, 0, 1, 0, 0 });
+            Vertices[11] = new Vertex(new float[] { 1, -1, 1, 1, 1, 1, 0, 0 });
             //back
-            float[] arr12 = { 1, 1, 1, 0, 0, 0, 0, 1 };
-            Vertices[12] = new Vertex(arr12);
-            float[] arr13 = { -1, 1, 1, 1, 0, 0, 0, 1 };
-            Vertices[13] = new Vertex(arr13);
-            float[] arr14 = { 1, -1, 1, 0, 1, 0, 0, 1 };
-            Vertices[14] = new Vertex(arr14);
-            float[] arr15 = { 1, -1, 1, 0, 1, 0, 0, 1 };
-            Vertices[15] = new Vertex(arr15);
-            float[] arr16 = { -1, 1, 1, 1, 0, 0, 0, 1 };
-            Vertices[16] = new Vertex(arr16);
-            float[] arr17 = { -1, -1, 1, 1, 1, 0, 0, 1 };
-            Vertices[17] = new Vertex(arr17);
+            Vertices[12] = new Vertex(new float[] { 1, 1, 1, 0, 0, 0, 0, 1 });
+            Vertices[13] = new Vertex(new float[] { -1, 1, 1, 1, 0, 0, 0, 1 });
+            Vertices[14] = new Vertex(new float[] { 1, -1, 1, 0, 1, 0, 0, 1 });
+            Vertices[15] = new Vertex(new float[] { 1, -1, 1, 0, 1, 0, 0, 1 });
+            Vertices[16] = new Vertex(new float[] { -1, 1, 1, 1, 0, 0, 0, 1 });
+            Vertices[17] = new Vertex(new float[] { -1, -1, 1, 1, 1, 0, 0, 1 });
             
             // Right 
-            float[] arr18 = { -1, 1, 1, 0, 0, -1, 0, 0 };
-            Vertices[18] = new Vertex(arr18);
-            float[] arr19 = { -1, 1, -1, 1, 0, -1, 0, 0 };
-            Vertices[19] = new Vertex(arr19);
-            float[] arr20 = { -1, -1, 1, 0, 1, -1, 0, 0 };
-            Vertices[20] = new Vertex(arr20);
-            float[] arr21 = { -1, -1, 1, 0, 1, -1, 0, 0 };
-            Vertices[21] = new Vertex(arr21);
-            float[] arr22 = { -1, 1, -1, 1, 0, -1, 0, 0 };
-            Vertices[22] = new Vertex(arr22);
-            float[] arr23 = { -1, -1, -1, 1, 1, -1, 0, 0 };
-            Vertices[23] = new Vertex(arr23);
+            Vertices[18] = new Vertex(new float[] { -1, 1, 1, 0, 0, -1, 0, 0 });
+            Vertices[19] = new Vertex(new float[] { -1, 1, -1, 1, 0, -1, 0, 0 });
+            Vertices[20] = new Vertex(new float[] { -1, -1, 1, 0, 1, -1, 0, 0 });
+            Vertices[21] = new Vertex(new float[] { -1, -1, 1, 0, 1, -1, 0, 0 });
+            Vertices[22] = new Vertex(new float[] { -1, 1, -1, 1, 0, -1, 0, 0 });
+            Vertices[23] = new Vertex(new float[] { -1, -1, -1, 1, 1, -1, 0, 0 });
             // TOP
-            float[] arr24 = { -1, 1, 1, 0, 0, 0, 1, 0 };
-            Vertices[24] = new Vertex(arr24);
-            float[] arr25 = { 1, 1, 1, 1, 0, 0, 1, 0 };
-            Vertices[25] = new Vertex(arr25);
-            float[] arr26 = { -1, 1, -1, 0, 1, 0, 1, 0 };
-            Vertices[26] = new Vertex(arr26);
-            float[] arr27 = { -1, 1, -1, 0, 1, 0, 1, 0 };
-            Vertices[27] = new Vertex(arr27);
-            float[] arr28 = { 1, 1, 1, 1, 0, 0, 1, 0 };
-            Vertices[28] = new Vertex(arr28);
-            float[] arr29 = { 1, 1, -1, 1, 1, 0, 1, 0 };
-            Vertices[29] = new Vertex(arr29);
+            Vertices[24] = new Vertex(new float[] { -1, 1, 1, 0, 0, 0, 1, 0 });
+            Vertices[25] = new Vertex(new float[] { 1, 1, 1, 1, 0, 0, 1, 0 });
+            Vertices[26] = new Vertex(new float[] { -1, 1, -1, 0, 1, 0, 1, 0 });
+            Vertices[27] = new Vertex(new float[] { -1, 1, -1, 0, 1, 0, 1, 0 });
+            Vertices[28] = new Vertex(new float[] { 1, 1, 1, 1, 0, 0, 1, 0 });
+            Vertices[29] = new Vertex(new float[] { 1, 1, -1, 1, 1, 0, 1, 0 });
 
             // Bottom
-            float[] arr30 = { -1, -1, -1, 0, 0, 0, -1, 0 };
-            Vertices[30] = new Vertex(arr30);
-            float[] arr31 = { 1, -1, -1, 1, 0, 0, -1, 0 };
-            Vertices[31] = new Vertex(arr31);
-            float[] arr32 = { -1, -1, 1, 0, 1, 0, -1, 0 };
-            Vertices[32] = new Vertex(arr32);
-            float[] arr33 = { -1, -1, 1, 0, 1, 0, -1, 0 };
-            Vertices[33] = new Vertex(arr33);
-            float[] arr34 = { 1, -1, -1, 1, 0, 0, -1, 0 };
-            Vertices[34] = new Vertex(arr34);
-            float[] arr35 = { 1, -1, 1, 1, 1, 0, -1, 0 };
-            Vertices[35] = new Vertex(arr35);
+            Vertices[30] = new Vertex(new float[] { -1, -1, -1, 0, 0, 0, -1, 0 });
+            Vertices[31] = new Vertex(new float[] { 1, -1, -1, 1, 0, 0, -1, 0 });
+            Vertices[32] = new Vertex(new float[] { -1, -1, 1, 0, 1, 0, -1, 0 });
+            Vertices[33] = new Vertex(new float[] { -1, -1, 1, 0, 1, 0, -1, 0 });
+            Vertices[34] = new Vertex(new float[] { 1, -1, -1, 1, 0, 0, -1, 0 });
+            Vertices[35] = new Vertex(new float[] { 1, -1, 1, 1, 1, 0, -1, 0 });
             foreach (Vertex v in Vertices)
             {
                 v.binormal = new Vector3(0, 0, 0);
@@ -490,8 +454,7 @@ namespace LittleBigTable
             WorldPositionFace = new Face[0]; 
             WorldVertics = new Vertex[0];
             CalculateNormalTangentBinormal();
-            int vertexSize1 = 14 * vertexCount;
-            vertices = new float[vertexSize1];
+            vertices = new float[14 * vertexCount];
             // load the vertex array and index array with data
             int index1 = 0;
             for (int i = 0; i < vertexCount; i++)
@@ -560,7 +523,7 @@ namespace LittleBigTable
             indexStream.WriteRange(indices);
             indexStream.Position = 0;
             // Create the index buffer
-            Buffer indices1 = new Buffer(device, indexStream,
+            Buffer indexBuffer = new Buffer(device, indexStream,
                 new BufferDescription()
                 {
                     BindFlags = BindFlags.IndexBuffer,
@@ -575,7 +538,7 @@ namespace LittleBigTable
             this.Faces = indices;
             device.ImmediateContext.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, vertexSize, 0));
-            device.ImmediateContext.InputAssembler.SetIndexBuffer(indices1, SlimDX.DXGI.Format.R16_UInt, 0);
+            device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
         }
 
         public void SetGeometry(Vertex[] V, short[] faces,
@@ -613,8 +576,7 @@ namespace LittleBigTable
             }
             UpdateFaces();
             vertexCount = faces.Length;
-            int vertexSize1 = 14 * V.Length;
-            this.vertices = new float[vertexSize1];
+            this.vertices = new float[14 * V.Length];
             // load the vertex array and index array with data
             int index1 = 0;
             for (int i = 0; i < V.Length; i++)
@@ -650,28 +612,28 @@ namespace LittleBigTable
             }
             // Fill the vertex array
             this.vertexSize = 1 * 14 * sizeof(float);
-            SlimDX.DataStream vertices1 = new SlimDX.DataStream(this.vertices.Length * this.vertexSize, true, true);
-            vertices1.WriteRange(this.vertices);
-            vertices1.Position = 0;
+            SlimDX.DataStream vertexStream = new SlimDX.DataStream(this.vertices.Length * this.vertexSize, true, true);
+            vertexStream.WriteRange(this.vertices);
+            vertexStream.Position = 0;
             // Create the vertex buffer
             // Creating the vertex buffer
-            this.vertexBuffer = new Buffer(device, vertices1,
+            this.vertexBuffer = new Buffer(device, vertexStream,
                 new BufferDescription()
                 {
                     BindFlags = BindFlags.VertexBuffer,
                     CpuAccessFlags = CpuAccessFlags.None,
                     OptionFlags = ResourceOptionFlags.None,
-                    SizeInBytes = (int)vertices1.Length,
+                    SizeInBytes = (int)vertexStream.Length,
                     Usage = ResourceUsage.Default
                 });
             // Release the vertex array
-            vertices1.Dispose();
+            vertexStream.Dispose();
             // Fill the index array
             SlimDX.DataStream indexStream = new SlimDX.DataStream(faces.Length * sizeof(short), true, true);
             indexStream.WriteRange(faces);
             indexStream.Position = 0;
             // Create the index buffer
-            Buffer indices1 = new Buffer(device, indexStream,
+            Buffer indexBuffer = new Buffer(device, indexStream,
                 new BufferDescription()
                 {
                     BindFlags = BindFlags.IndexBuffer,
@@ -684,7 +646,7 @@ namespace LittleBigTable
             indexStream.Dispose();
             device.ImmediateContext.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, vertexSize, 0));
-            device.ImmediateContext.InputAssembler.SetIndexBuffer(indices1, SlimDX.DXGI.Format.R16_UInt, 0);
+            device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
         }
 
         public void UpdateVertices()
@@ -710,28 +672,28 @@ namespace LittleBigTable
         
         public void UpdateVertices(Device device)
         {
-            SlimDX.DataStream vertices = new SlimDX.DataStream(vertexCount * vertexSize, true, true);
-            vertices.WriteRange(this.vertices);
-            vertices.Position = 0;
+            SlimDX.DataStream vertexStream = new SlimDX.DataStream(vertexCount * vertexSize, true, true);
+            vertexStream.WriteRange(this.vertices);
+            vertexStream.Position = 0;
             // Create the vertex buffer
             // Creating the vertex buffer
-           vertexBuffer = new Buffer(device, vertices,
+           vertexBuffer = new Buffer(device, vertexStream,
                new BufferDescription()
                     {
                         BindFlags = BindFlags.VertexBuffer,
                         CpuAccessFlags = CpuAccessFlags.None,
                         OptionFlags = ResourceOptionFlags.None,
-                        SizeInBytes = (int)vertices.Length,
+                        SizeInBytes = (int)vertexStream.Length,
                         Usage = ResourceUsage.Default
                     });
             // Release the vertex array
-            vertices.Dispose();
+            vertexStream.Dispose();
             // Fill the index array
             SlimDX.DataStream indexStream = new SlimDX.DataStream(Faces.Length * sizeof(short), true, true);
             indexStream.WriteRange(Faces);
             indexStream.Position = 0;
             // Create the index buffer
-            Buffer indices1 = new Buffer(device,indexStream,
+            Buffer indexBuffer = new Buffer(device,indexStream,
                 new BufferDescription()
                 {
                     BindFlags = BindFlags.IndexBuffer,
@@ -744,9 +706,9 @@ namespace LittleBigTable
             indexStream.Dispose() ;
             device.ImmediateContext.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(this.vertexBuffer, vertexSize, 0));
-            device.ImmediateContext.InputAssembler.SetIndexBuffer(indices1, SlimDX.DXGI.Format.R16_UInt, 0);
+            device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
             this.vertexBuffer.Dispose();
-            indices1.Dispose();
+            indexBuffer.Dispose();
         }
 
         public void LoadModel(Device device)
@@ -763,28 +725,28 @@ namespace LittleBigTable
                 indices[i] = (short)i;
             }
             // Fill the vertex array
-            SlimDX.DataStream vertices = new SlimDX.DataStream(vertexCount * 4 * 14, true, true);
-            vertices.WriteRange(this.vertices);
-            vertices.Position = 0;
+            SlimDX.DataStream vertexStream = new SlimDX.DataStream(vertexCount * 4 * 14, true, true);
+            vertexStream.WriteRange(this.vertices);
+            vertexStream.Position = 0;
             // Create the vertex buffer
             // Creating the vertex buffer
-            Buffer vertexBuffer = new Buffer(device, vertices,
+            Buffer vertexBuffer = new Buffer(device, vertexStream,
                 new BufferDescription()
                 {
                     BindFlags = BindFlags.VertexBuffer,
                     CpuAccessFlags = CpuAccessFlags.None,
                     OptionFlags = ResourceOptionFlags.None,
-                    SizeInBytes = (int)vertices.Length,
+                    SizeInBytes = (int)vertexStream.Length,
                     Usage = ResourceUsage.Default
                 });
             // Release the vertex array
-            vertices.Dispose();
+            vertexStream.Dispose();
             // Fill the index array
             SlimDX.DataStream indexStream = new SlimDX.DataStream(indexCount * sizeof(short), true, true);
             indexStream.WriteRange(indices);
             indexStream.Position = 0;
             // Create the index buffer
-            Buffer indices1 = new Buffer(device, indexStream,
+            Buffer indexBuffer = new Buffer(device, indexStream,
                 new BufferDescription()
                 {
                     BindFlags = BindFlags.IndexBuffer,
@@ -797,7 +759,7 @@ namespace LittleBigTable
             indexStream.Dispose();
             device.ImmediateContext.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, 4 * 14, 0));
-            device.ImmediateContext.InputAssembler.SetIndexBuffer(indices1, SlimDX.DXGI.Format.R16_UInt, 0);
+            device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
         }
 
         public void CalculateNormalTangentBinormal()
