@@ -36,7 +36,7 @@ namespace LittleBigTable
 
             // UV의 u 와v만 들어있는 tu,tv를 계산한다.
             tuVector[0] = 1.0f;
-            tvVector[0] = 0.0f; ;
+            tvVector[0] = 0.0f;
 
             tuVector[1] = 0.0f;
             tvVector[1] = 1.0f;

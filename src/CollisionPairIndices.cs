@@ -19,12 +19,10 @@ namespace LittleBigTable
 
         public Vector3 SupportFunction(Vector3 Direction)
         {
-            Vector3 spv = a.SupportPoint(-Direction);
-            p1 = spv;
-            Vector3 spw = b.SupportPoint(Direction);
-            p2 = spw;
+            p1 = a.SupportPoint(-Direction);
+            p2 = b.SupportPoint(Direction);
 
-            return spw - spv;
+            return p2 - p1;
 
         }
     }

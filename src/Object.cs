@@ -235,13 +235,13 @@ namespace LittleBigTable
             ds.Dispose();
 
             device.ImmediateContext.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
-            device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, sizeof(float) * (14), 0));
+            device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, sizeof(float) * 14, 0));
             device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
         }
         // 3D to 2D
         public Vector2 Get2DPosition()
         {
-            Camera mainCamera = new Camera();
+            Camera mainCamera;
             if (SceneMgr != null)
             {
                 mainCamera = SceneMgr.GetCamera();
@@ -259,16 +259,15 @@ namespace LittleBigTable
             float z = worldPosition.X * mVM.get_Columns(2).X + worldPosition.Y * mVM.get_Columns(2).Y + worldPosition.Z * mVM.get_Columns(2).Z + mVM.get_Columns(2).W;
             float w = worldPosition.X * mVM.get_Columns(3).X + worldPosition.Y * mVM.get_Columns(3).Y + worldPosition.Z * mVM.get_Columns(3).Z + mVM.get_Columns(3).W;
 
-            Vector4 viewPosition = new Vector4(x, y, z, w);
             Vector2 scrCoordinate;
-            scrCoordinate.X = viewPosition.X / viewPosition.W;
-            scrCoordinate.Y = -viewPosition.Y / viewPosition.W;
+            scrCoordinate.X = x / w;
+            scrCoordinate.Y = -y / w;
             scrCoordinate.X = scrCoordinate.X / 2 + 0.5f;
             scrCoordinate.Y = scrCoordinate.Y / 2 + 0.5f;
             Vector2 screenCoordinate;
             screenCoordinate.X = scrCoordinate.X * mainCamera.GetWidth();
             screenCoordinate.Y = scrCoordinate.Y * mainCamera.GetHeight();
-            return new Vector2(screenCoordinate.X, screenCoordinate.Y);
+            return screenCoordinate;
         }
 
         public bool Pick(float x, float y, out Vector3 worldPosition, Camera camera)
@@ -317,11 +316,10 @@ namespace LittleBigTable
                     if (IntersectTriangle(origin, direction, v0, v1, v2, ref t, ref u, ref v_))
                     {
                         Vector3 worldVertexPosition = origin + direction * t;
-                        Vector3 value = worldVertexPosition;
-                        float mWV_m11 = value.X * worldMatrix.get_Columns(0).X + value.Y * worldMatrix.get_Columns(0).Y + value.Z * worldMatrix.get_Columns(0).Z + worldMatrix.get_Columns(0).W;
-                        float mWV_m12 = value.X * worldMatrix.get_Columns(1).X + value.Y * worldMatrix.get_Columns(1).Y + value.Z * worldMatrix.get_Columns(1).Z + worldMatrix.get_Columns(1).W;
-                        float mWV_m13 = value.X * worldMatrix.get_Columns(2).X + value.Y * worldMatrix.get_Columns(2).Y + value.Z * worldMatrix.get_Columns(2).Z + worldMatrix.get_Columns(2).W;
-                        worldPosition = new Vector3(mWV_m11, mWV_m12, mWV_m13);
+                        float worldX = worldVertexPosition.X * worldMatrix.get_Columns(0).X + worldVertexPosition.Y * worldMatrix.get_Columns(0).Y + worldVertexPosition.Z * worldMatrix.get_Columns(0).Z + worldMatrix.get_Columns(0).W;
+                        float worldY = worldVertexPosition.X * worldMatrix.get_Columns(1).X + worldVertexPosition.Y * worldMatrix.get_Columns(1).Y + worldVertexPosition.Z * worldMatrix.get_Columns(1).Z + worldMatrix.get_Columns(1).W;
+                        float worldZ = worldVertexPosition.X * worldMatrix.get_Columns(2).X + worldVertexPosition.Y * worldMatrix.get_Columns(2).Y + worldVertexPosition.Z * worldMatrix.get_Columns(2).Z + worldMatrix.get_Columns(2).W;
+                        worldPosition = new Vector3(worldX, worldY, worldZ);
 
                         return true;
                     }

@@ -171,8 +171,6 @@ namespace LittleBigTable
             Handle = handle;
             Width = width;
             Height = height;
-            Width = width;
-            Height = height;
             Initialize();
             SceneSimulationStyle = SimulationStyle.Euler;
             gjk = new GJK();
@@ -495,7 +493,6 @@ namespace LittleBigTable
             Bullet.Mass = Mass;
             Bullet.Position = new Vector3(20 * (float)System.Math.Cos(Angle / 3.14), 0, -20 * (float)System.Math.Sin(Angle / 3.14));
             float v = Powder * 0.02f / Bullet.Mass;
-            float v_z = -v * (float)System.Math.Sin(Angle);
             Bullet.Velocity = new Vector3(v * (float)System.Math.Cos(Angle / 3.14), 0, -v * (float)System.Math.Sin(Angle / 3.14));
             Bullet.Scale = new Vector3(3, 3, 3);
 
@@ -585,10 +582,6 @@ namespace LittleBigTable
              
              FrameCount++;
 
-
-             float fps = Time / FrameCount;
-
-
              OnRendering = false;
 
             
@@ -672,11 +665,9 @@ namespace LittleBigTable
         {
             if (MousePosition == null)
             {
-                MousePosition = new Int32[2];
-                MousePosition[0]=  0;
+                MousePosition = new int[2];
                 MousePosition[0] = 0;
 
-                MousePosition[1] = 0;
                 MousePosition[1] = 0;
             }
 
@@ -691,7 +682,7 @@ namespace LittleBigTable
             {
 
                 if(SceneObjSets.GetObjectByIndex(i).IsPhysics)
-                    ((Joint)(SceneObjSets.GetObjectByIndex(i).MouseJoint)).Enabled = false;
+                    SceneObjSets.GetObjectByIndex(i).MouseJoint.Enabled = false;
 
                 if (SceneObjSets.GetObjectByIndex(i).Pick(MousePosition[0], MousePosition[1], out pos, SceneCamera))
                 {
@@ -732,8 +723,8 @@ namespace LittleBigTable
                
                             if (isMouseJointUsed)
                             {
-                                ((Joint)(SceneObjSets.GetObjectByIndex(i).MouseJoint)).Enabled = true;
-                                ((Joint)(SceneObjSets.GetObjectByIndex(i).MouseJoint)).WorldAnchorB = new Microsoft.Xna.Framework.Vector2(p.X, p.Y);
+                                SceneObjSets.GetObjectByIndex(i).MouseJoint.Enabled = true;
+                                SceneObjSets.GetObjectByIndex(i).MouseJoint.WorldAnchorB = new Microsoft.Xna.Framework.Vector2(p.X, p.Y);
                             }
                             else
                             {
@@ -828,11 +819,11 @@ namespace LittleBigTable
 
                 if (obj.Petrified)
                 {
-                    obj.Hit = (hit);
+                    obj.Hit = hit;
                 }
                 else
                 {
-                    obj.Hit = (hit);
+                    obj.Hit = hit;
 
                 }
   

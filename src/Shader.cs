@@ -232,9 +232,8 @@ namespace LittleBigTable
             // Calculate ProjMatrix for light source
             Matrix shadowViewMatrix;
 
-            Vector3 eye = default(Vector3);
-            eye = lighting.GetLightPosition();  // POSITION of Light
-            Vector3 center = new Vector3(0.0f, 0.0f, 0.0f); ;            // LOOKAT for Light
+            Vector3 eye = lighting.GetLightPosition();  // POSITION of Light
+            Vector3 center = new Vector3(0.0f, 0.0f, 0.0f);            // LOOKAT for Light
             Vector3 up = new Vector3(0.0f, 1.0f, 0.0f);     // UPVECTOR
 
             Matrix.LookAtLH(ref eye, ref center, ref up, out shadowViewMatrix);

@@ -172,7 +172,6 @@ namespace LittleBigTable
 
             Vector3 TransformedPosition;
             float tx, ty, tz, w;
-            Vector4 temFactored;
 
 
             //world좌표를 -1 ~ 1사이의 2차원 평면으로 변환해준다.
@@ -193,10 +192,8 @@ namespace LittleBigTable
                 + worldPosition.Z * VP.get_Columns(3).Z
                 + VP.get_Columns(3).W;
 
-            temFactored = new Vector4(tx, ty, tz, w);
-
-            TransformedPosition.X = temFactored.X / temFactored.W;
-            TransformedPosition.Y = -temFactored.Y / temFactored.W;
+            TransformedPosition.X = tx / w;
+            TransformedPosition.Y = -ty / w;
 
             //다시 0 ~ 화면폭 으로
             TransformedPosition.X = TransformedPosition.X / 2f + 0.5f;
