@@ -240,11 +240,19 @@ namespace LittleBigTable
         {
             input.Dispose();
             mouse.Dispose();
+            keyboard.Dispose();
             renderTargetView.Dispose();
             backBuffer.Dispose();
+            depthStencilView.Dispose();
+            dssState.Dispose();
+            ShadowDepthStencilView.Dispose();
+            ShadowShaderResourceView.Dispose();
+            ShadowTexture.Dispose();
             swapChain.Dispose();
             device11.Dispose();
             device11 = null;
+            adapter1.Dispose();
+            factory1.Dispose();
         }
 
         public MouseState GetMouseState()

@@ -237,6 +237,8 @@ namespace LittleBigTable
             device.ImmediateContext.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, sizeof(float) * 14, 0));
             device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
+            vertexBuffer.Dispose();
+            indexBuffer.Dispose();
         }
         // 3D to 2D
         public Vector2 Get2DPosition()

@@ -352,6 +352,7 @@ namespace LittleBigTable
 
                 if (O.Position.Z < -range)
                 {
+                    O.Velocity = -O.Velocity;
                     O.AngularVelocity = -O.AngularVelocity;
 
                     O.Position.Z += (-range - O.Position.Z);

@@ -18,6 +18,7 @@ namespace LittleBigTable
         private InputLayout layout;
 
         private ShapeType type;
+        private EffectPass currentPass;
         public void CompileShader(Device device, string shaderFileName, string profile)
         {
             using (ShaderBytecode code = ShaderBytecode.CompileFromFile(shaderFileName, profile, ShaderFlags.OptimizationLevel3, EffectFlags.None))
@@ -55,6 +56,13 @@ namespace LittleBigTable
 
         public bool SetTextures(Device device, string colorTextureFileName, string normalTextureFileName)
         {
+            if (colorTextureRV != null)
+            {
+                colorTextureRV.Resource.Dispose();
+                colorTextureRV.Dispose();
+                normalTextureRV.Resource.Dispose();
+                normalTextureRV.Dispose();
+            }
             // Create Shader Resource for color texture
             colorTextureRV = new ShaderResourceView(device, Texture2D.FromFile(device, colorTextureFileName));
             effect.GetVariableByName("colorTexture").AsResource().SetResource(colorTextureRV);
@@ -84,7 +92,7 @@ namespace LittleBigTable
             effect.GetVariableByName("alpha").AsScalar().Set(alpha);
             effect.GetVariableByName("bumpDensity").AsScalar().Set(bumpDensity);
 
-            effect.GetTechniqueByName("Render").GetPassByName("drawCircle").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("Render").GetPassByName("drawCircle")).Apply(device.ImmediateContext);
         }
         public void SetRectangle(Device device, float width, float height, Vector3 position, float angle, float alpha, float bumpDensity)
         {
@@ -102,7 +110,7 @@ namespace LittleBigTable
             effect.GetVariableByName("alpha").AsScalar().Set(alpha);
             effect.GetVariableByName("bumpDensity").AsScalar().Set(bumpDensity);
 
-            effect.GetTechniqueByName("Render").GetPassByName("drawRectangle").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("Render").GetPassByName("drawRectangle")).Apply(device.ImmediateContext);
         }
 
         public void Set3DModel(Device device, Vector3 position, Vector3 scale, Quaternion quaternion, float alpha)
@@ -117,7 +125,7 @@ namespace LittleBigTable
             effect.GetVariableByName("alpha").AsScalar().Set(alpha);
             effect.GetVariableByName("bumpDensity").AsScalar().Set(0.1f);
 
-            effect.GetTechniqueByName("Render").GetPassByName("drawRectangle").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("Render").GetPassByName("drawRectangle")).Apply(device.ImmediateContext);
         }
 
         public void SetIrregular(Device device, float width, float height, Vector3 position, float angle, float alpha, float bumpDensity)
@@ -136,7 +144,7 @@ namespace LittleBigTable
             effect.GetVariableByName("alpha").AsScalar().Set(alpha);
             effect.GetVariableByName("bumpDensity").AsScalar().Set(bumpDensity);
 
-            effect.GetTechniqueByName("Render").GetPassByName("drawIrregularShape").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("Render").GetPassByName("drawIrregularShape")).Apply(device.ImmediateContext);
         }
         public void SetIrregularScreen(Device device, float width, float height, Vector3 position, float angle, float alpha, float bumpDensity)
         {
@@ -153,7 +161,7 @@ namespace LittleBigTable
             effect.GetVariableByName("alpha").AsScalar().Set(alpha);
             effect.GetVariableByName("bumpDensity").AsScalar().Set(bumpDensity);
 
-            effect.GetTechniqueByName("Render").GetPassByName("drawIrregularShapeScreen").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("Render").GetPassByName("drawIrregularShapeScreen")).Apply(device.ImmediateContext);
         }
         public void SetCircleShadow(Device device, float radius, Vector3 position, float angle, float blurExtended, float shadowDarkness)
         {
@@ -174,7 +182,7 @@ namespace LittleBigTable
             effect.GetVariableByName("blurExtended").AsScalar().Set(blurExtended);
             effect.GetVariableByName("shadowDarkness").AsScalar().Set(shadowDarkness);
 
-            effect.GetTechniqueByName("RenderShadow").GetPassByName("drawCircleShadow").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("RenderShadow").GetPassByName("drawCircleShadow")).Apply(device.ImmediateContext);
         }
         public void SetRectangleShadow(Device device, float width, float height, Vector3 position, float angle, float blurExtended, float shadowDarkness)
         {
@@ -192,7 +200,7 @@ namespace LittleBigTable
             effect.GetVariableByName("blurExtended").AsScalar().Set(blurExtended);
             effect.GetVariableByName("shadowDarkness").AsScalar().Set(shadowDarkness);
 
-            effect.GetTechniqueByName("RenderShadow").GetPassByName("drawRectangleShadow").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("RenderShadow").GetPassByName("drawRectangleShadow")).Apply(device.ImmediateContext);
         }
         public void SetIrregularShadow(Device device, float width, float height, Vector3 position, float angle, float blurExtended, float shadowDarkness)
         {
@@ -210,7 +218,7 @@ namespace LittleBigTable
             effect.GetVariableByName("blurExtended").AsScalar().Set(blurExtended);
             effect.GetVariableByName("shadowDarkness").AsScalar().Set(shadowDarkness);
 
-            effect.GetTechniqueByName("RenderShadow").GetPassByName("drawIrregularShadow").Apply(device.ImmediateContext);
+            (currentPass = effect.GetTechniqueByName("RenderShadow").GetPassByName("drawIrregularShadow")).Apply(device.ImmediateContext);
         }
 
         public void InitializeInputLayout()
@@ -241,6 +249,7 @@ namespace LittleBigTable
             Matrix lightViewProj = shadowViewMatrix * camera.GetProjectionMatrix();
 
             effect.GetVariableByName("lightViewProj").AsMatrix().SetMatrix(lightViewProj);
+            currentPass.Apply(device.ImmediateContext);
 
             device.ImmediateContext.DrawIndexed(verticeNum, 0, 0);
         }

@@ -59,6 +59,7 @@ namespace LittleBigTable
             this.Color = color;
 
             Effect = TextEffect.NONE;
+            UpAlpha = true;
             FadeRate = 0.0f;
 
         }
@@ -89,7 +90,7 @@ namespace LittleBigTable
                 case TextEffect.FADE_OUT:
                     if (Alpha > 0.0f)
                     {
-                        Alpha -= FadeRate;
+                        Alpha = System.Math.Max(0.0f, Alpha - FadeRate);
                     }
                     else
                     {
@@ -112,7 +113,7 @@ namespace LittleBigTable
                     {
                         if (Alpha > 0.0f)
                         {
-                            Alpha -= FadeRate;
+                            Alpha = System.Math.Max(0.0f, Alpha - FadeRate);
                         }
                         else
                         {

@@ -287,7 +287,7 @@ namespace LittleBigTable
         {
             Position = Position + (dt * Velocity);
             Velocity = Velocity + (dt * SolveAccelerate(Position, Velocity, dt));
-            Angle += AngularVelocity;
+            Angle += AngularVelocity * dt;
             if (Angle > 2 * Math.PI) 
             {
                 Angle = (float)(Angle - 2 * Math.PI);
@@ -539,6 +539,8 @@ namespace LittleBigTable
             device.ImmediateContext.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, vertexSize, 0));
             device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
+            this.vertexBuffer.Dispose();
+            indexBuffer.Dispose();
         }
 
         public void SetGeometry(Vertex[] V, short[] faces,
@@ -647,26 +649,30 @@ namespace LittleBigTable
             device.ImmediateContext.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, vertexSize, 0));
             device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
+            this.vertexBuffer.Dispose();
+            indexBuffer.Dispose();
         }
 
         public void UpdateVertices()
         {
+            Matrix normalMatrix = Matrix.Transpose(Matrix.Invert(worldMatrix));
             for (int i = 0; i < WorldVertics.Length; i++)
             {
                 WorldVertics[i].pos = Multiply(Vertices[i].pos, worldMatrix);
-                WorldVertics[i].normal = Multiply(Vertices[i].normal, worldMatrix);
+                WorldVertics[i].normal = Vector3.Normalize(Vector3.TransformNormal(Vertices[i].normal, normalMatrix));
             }
         }
 
         public void UpdateFaces()
         {
+            Matrix normalMatrix = Matrix.Transpose(Matrix.Invert(worldMatrix));
             for (int i  = 0; i < WorldPositionFace.Length; i++)
             {
                 WorldPositionFace[i].v1 = Multiply(PositionFace[i].v1, worldMatrix);
                 WorldPositionFace[i].v2 = Multiply(PositionFace[i].v2, worldMatrix);
                 WorldPositionFace[i].v3 = Multiply(PositionFace[i].v3, worldMatrix);
                 WorldPositionFace[i].position = Multiply(PositionFace[i].position, worldMatrix);
-                WorldPositionFace[i].normal = Multiply(PositionFace[i].normal, worldMatrix);
+                WorldPositionFace[i].normal = Vector3.Normalize(Vector3.TransformNormal(PositionFace[i].normal, normalMatrix));
             }
         }
         
@@ -760,6 +766,8 @@ namespace LittleBigTable
             device.ImmediateContext.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;
             device.ImmediateContext.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, 4 * 14, 0));
             device.ImmediateContext.InputAssembler.SetIndexBuffer(indexBuffer, SlimDX.DXGI.Format.R16_UInt, 0);
+            vertexBuffer.Dispose();
+            indexBuffer.Dispose();
         }
 
         public void CalculateNormalTangentBinormal()

@@ -12,6 +12,8 @@ namespace LittleBigTable.Tests
         public void RenderHandsTheCameraAndLightToTheEffectAndDrawsEachShape()
         {
             SceneManager scene = Scenes.Create();
+            Scenes.Draw(scene, scene.CollisionObj[0]);
+            Assert.Equal(scene.GetCamera().GetViewMatrix(), scene.GetDevice().GetDevice().ImmediateContext.Applied["viewMatrix"]);
             scene.Render(0.01f);
             Camera camera = scene.GetCamera();
 

@@ -37,6 +37,7 @@ namespace LittleBigTable.Tests
             SceneManager scene = Scenes.Create();
             ZD3DObject cube = new ZD3DObject(scene.GetDevice().GetDevice(), scene.GetShader(), "Wood.jpg", "glazed_brick_N.jpg", scene.TextureMgr);
             cube.createCube(scene.GetDevice().GetDevice());
+            Assert.True(scene.GetDevice().GetDevice().ImmediateContext.InputAssembler.IndexBuffer.Disposed);
 
             Assert.Equal(36, cube.Faces.Length);
             for (int i = 0; i < 36; i += 3)
@@ -61,6 +62,7 @@ namespace LittleBigTable.Tests
             Scenes.AssertClose(new Vector3(10 + 6.830f, 20 - 1.830f, 30), o.SupportPoint(new Vector3(1, 0.1f, 0)), 1e-3f);
             Scenes.AssertClose(new Vector3(10, 20, 35), o.SupportPoint(new Vector3(0, 0, 1)), 1e-3f);
             Scenes.AssertClose(new Vector3(10 + 1.830f, 20 + 6.830f, 30), o.WorldVertics[0].pos, 1e-3f);
+            Scenes.AssertClose(new Vector3(0.2588f, 0.9659f, 0), o.WorldVertics[0].normal, 1e-3f);
         }
 
         [Fact]

@@ -43,11 +43,13 @@ namespace LittleBigTable.Tests
         {
             ZD3DObject body = Create(Scenes.Create());
             body.Velocity = new Vector3(10, 0, 0);
+            body.AngularVelocity = 1;
             body.AddConstraint(new AirFriction(0.5f));
             body.EularSover(0.01f);
 
             Assert.Equal(10 * (1 - 0.5f * 0.01f), body.Velocity.X, 4);
             Assert.Equal(-0.5f * body.Velocity.X, body.Accelerate.X, 4);
+            Assert.Equal(0.01f, body.Angle, 4);
         }
 
         [Fact]
@@ -100,11 +102,15 @@ namespace LittleBigTable.Tests
             o.Position = new Vector3(49.995f, -49.995f, 0);
             o.Velocity = new Vector3(1, 0, 0);
             o.AngularVelocity = 0.1f;
+            ZD3DObject floor = scene.CollisionObj[1];
+            floor.Position = new Vector3(0, 0, -49.995f);
+            floor.Velocity = new Vector3(0, 0, -1);
             scene.Confine();
 
             Assert.Equal(new Vector3(50, -49.995f, 0), o.Position);
             Assert.Equal(new Vector3(-1, 0, 0), o.Velocity);
             Assert.Equal(-0.1f, o.AngularVelocity);
+            Assert.Equal(new Vector3(0, 0, 1), floor.Velocity);
         }
     }
 }

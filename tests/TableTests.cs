@@ -46,6 +46,7 @@ namespace LittleBigTable.Tests
             CircleObject back = Scenes.Circle(scene, 20, 0, 0, 4);
             CircleObject front = Scenes.Circle(scene, -20, 0, -2, 3);
             ObjectSets sets = scene.GetObjectSets();
+            Assert.True(scene.GetDevice().GetDevice().ImmediateContext.InputAssembler.IndexBuffer.Disposed);
 
             Assert.Equal(3, sets.GetObjectCount());
             Assert.Same(back, sets.GetObjectByIndex(0));

@@ -88,12 +88,11 @@ namespace LittleBigTable.Tests
             Assert.Equal("First", texts.Target.Text);
         }
 
-        // A text drawn for a frame, then given an effect.
+        // A new text given an effect.
         static List<float> Fade(TextEffect effect, float alpha, int frames)
         {
             Text text = new Text("Fade", "Arial", 20, new Vector3(1, 1, 1));
             text.Alpha = alpha;
-            text.ApplyEffect();
             text.TriggerEffect(effect, 0.25f);
             List<float> alphas = new List<float>();
             for (int i = 0; i < frames; i++)
@@ -108,7 +107,7 @@ namespace LittleBigTable.Tests
         public void FadeEffectsStepTheAlphaEachFrameThenStop()
         {
             Assert.Equal(new[] { 0.25f, 0.5f, 0.75f, 1f, 1f, 1f }, Fade(TextEffect.FADE_IN, 0, 6));
-            Assert.Equal(new[] { 0.5f, 0.25f, 0f, 0f, 0f }, Fade(TextEffect.FADE_OUT, 0.75f, 5));
+            Assert.Equal(new[] { 0.375f, 0.125f, 0f, 0f }, Fade(TextEffect.FADE_OUT, 0.625f, 4));
             Assert.Equal(new[] { 0.75f, 1f, 0.75f, 0.5f, 0.25f, 0f, 0f, 0f }, Fade(TextEffect.FADE_IN_OUT, 0.5f, 8));
         }
     }

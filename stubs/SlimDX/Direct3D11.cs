@@ -243,6 +243,8 @@ namespace SlimDX.Direct3D11
         public RasterizerWrapper Rasterizer = new RasterizerWrapper();
         public int IndexCount;
         public int VertexCount;
+        // The effect variable values that the last pass applied, as the draws that follow see them.
+        public Dictionary<string, object> Applied;
 
         public void ClearDepthStencilView(DepthStencilView view, DepthStencilClearFlags flags, float depth, byte stencil)
         {
@@ -449,6 +451,16 @@ namespace SlimDX.Direct3D11
             }
             return variables[name];
         }
+
+        internal Dictionary<string, object> Values()
+        {
+            Dictionary<string, object> values = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, EffectVariable> variable in variables)
+            {
+                values[variable.Key] = variable.Value.Value;
+            }
+            return values;
+        }
     }
 
     public class EffectTechnique
@@ -458,7 +470,7 @@ namespace SlimDX.Direct3D11
         public EffectPass GetPassByName(string name)
         {
             Effect.Find(@"\bpass\s+", name);
-            return new EffectPass { Name = name };
+            return new EffectPass { Name = name, Effect = Effect };
         }
     }
 
@@ -470,10 +482,12 @@ namespace SlimDX.Direct3D11
     public class EffectPass
     {
         public string Name;
+        public Effect Effect;
         public EffectPassDescription Description = new EffectPassDescription();
 
         public void Apply(DeviceContext context)
         {
+            context.Applied = Effect.Values();
         }
     }
 

@@ -73,6 +73,20 @@ namespace SlimDX
             result = Cross(a, b);
         }
 
+        public static Vector3 Normalize(Vector3 v)
+        {
+            v.Normalize();
+            return v;
+        }
+
+        public static Vector3 TransformNormal(Vector3 v, Matrix m)
+        {
+            return new Vector3(
+                v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31,
+                v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32,
+                v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33);
+        }
+
         public static Vector3 TransformCoordinate(Vector3 v, Matrix m)
         {
             float w = v.X * m.M14 + v.Y * m.M24 + v.Z * m.M34 + m.M44;
@@ -311,6 +325,24 @@ namespace SlimDX
                 }
             }
             result = FromArray(inverse);
+        }
+
+        public static Matrix Invert(Matrix matrix)
+        {
+            Matrix result;
+            Invert(ref matrix, out result);
+            return result;
+        }
+
+        public static Matrix Transpose(Matrix matrix)
+        {
+            float[] m = matrix.ToArray();
+            float[] transposed = new float[16];
+            for (int i = 0; i < 16; i++)
+            {
+                transposed[i] = m[i % 4 * 4 + i / 4];
+            }
+            return FromArray(transposed);
         }
 
         public static Matrix Translation(float x, float y, float z)
