@@ -12,6 +12,8 @@ namespace LittleBigTable
     {
         // Object 's matrix
         private Matrix worldMatrix;
+        // Turns model normals into world normals: the inverse transpose of worldMatrix
+        private Matrix normalMatrix;
         public List<Constraint> ConstraintList;
         // Position
         public Vector3 Position;
@@ -381,6 +383,7 @@ namespace LittleBigTable
             worldMatrix = Matrix.Transformation(
                 new Vector3(0.0f, 0.0f, 0.0f), Rotation, Scale,
                 new Vector3(0.0f, 0.0f, 0.0f), quaternion, Position);
+            normalMatrix = Matrix.Transpose(Matrix.Invert(worldMatrix));
 
             shader.GetEffect().GetVariableByName("colorTexture").AsResource().SetResource(
                 colorTextureRV);
@@ -655,7 +658,6 @@ namespace LittleBigTable
 
         public void UpdateVertices()
         {
-            Matrix normalMatrix = Matrix.Transpose(Matrix.Invert(worldMatrix));
             for (int i = 0; i < WorldVertics.Length; i++)
             {
                 WorldVertics[i].pos = Multiply(Vertices[i].pos, worldMatrix);
@@ -665,7 +667,6 @@ namespace LittleBigTable
 
         public void UpdateFaces()
         {
-            Matrix normalMatrix = Matrix.Transpose(Matrix.Invert(worldMatrix));
             for (int i  = 0; i < WorldPositionFace.Length; i++)
             {
                 WorldPositionFace[i].v1 = Multiply(PositionFace[i].v1, worldMatrix);
